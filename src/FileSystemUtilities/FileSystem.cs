@@ -220,7 +220,7 @@ namespace Common.FileSystemUtilities
 				}
 				else
 				{
-					resolvedPath += @"\";
+					resolvedPath += Path.DirectorySeparatorChar;
 				}
 				resolvedPath += element;
 			}
