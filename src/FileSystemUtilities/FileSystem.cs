@@ -13,7 +13,9 @@ namespace Common.FileSystemUtilities
 		{
 			int length = 255;	// windows max
 			StringBuilder tempName = new StringBuilder(length);
-			Kernel32.GetShortPathName(path, tempName, length);
+			int shortLength = Kernel32.GetShortPathName(path, tempName, length);
+			if (shortLength == 0 || shortLength > length)
+				throw new IOException(string.Format("Could not make a short path for '{0}'", path));
 			return tempName.ToString();
 		}
 		
@@ -70,7 +72,10 @@ namespace Common.FileSystemUtilities
 			string[] directories = Directory.GetDirectories(path);
 			foreach (string directory in directories)
 			{
-				DeleteDirectory(directory);
+				if (new DirectoryInfo(directory).LinkTarget != null)
+					Directory.Delete(directory);	// a link: its target is not ours to delete
+				else
+					DeleteDirectory(directory);
 			}
 
 			Directory.Delete(path);

@@ -27,11 +27,14 @@ namespace Common.FileSystemUtilities.Tests
 		}
 
 		[Fact]
-		public void MakeShortPathGivesAnExistingPathAsItIs()
+		public void MakeShortPathGivesAnExistingPathAsItIsOrThrows()
 		{
 			string file = MakeFile(Path.Combine("Résumé files", "cv.txt"), "cv");
+			string longPath = Directory.CreateDirectory(Path.Combine(root, new string('d', 200), new string('e', 100))).FullName;
 
 			Assert.Equal(file, FileSystem.MakeShortPath(file));
+			Assert.Throws<IOException>(() => FileSystem.MakeShortPath(Path.Combine(root, "missing.txt")));
+			Assert.Throws<IOException>(() => FileSystem.MakeShortPath(longPath));
 		}
 
 		[Fact]
@@ -66,14 +69,17 @@ namespace Common.FileSystemUtilities.Tests
 		}
 
 		[Fact]
-		public void DeleteDirectoryRemovesATreeWithReadOnlyFiles()
+		public void DeleteDirectoryRemovesATreeWithReadOnlyFilesButNotWhatItLinksTo()
 		{
 			string tree = Path.Combine(root, "tree");
 			File.SetAttributes(MakeFile(Path.Combine("tree", "sub", "locked.txt"), "locked"), FileAttributes.ReadOnly);
+			string kept = MakeFile(Path.Combine("kept", "kept.txt"), "kept");
+			Directory.CreateSymbolicLink(Path.Combine(tree, "link"), Path.GetDirectoryName(kept));
 
 			FileSystem.DeleteDirectory(tree);
 
 			Assert.False(Directory.Exists(tree));
+			Assert.True(File.Exists(kept));
 		}
 
 		[Fact]
