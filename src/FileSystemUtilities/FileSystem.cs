@@ -12,11 +12,11 @@ namespace Common.FileSystemUtilities
 		public static string MakeShortPath(string path)
 		{
 			int length = 255;	// windows max
-			StringBuilder tempName = new StringBuilder(length);
-			int shortLength = Kernel32.GetShortPathName(path, tempName, length);
+			StringBuilder shortPath = new StringBuilder(length);
+			int shortLength = Kernel32.GetShortPathName(path, shortPath, length);
 			if (shortLength == 0 || shortLength > length)
 				throw new IOException(string.Format("Could not make a short path for '{0}'", path));
-			return tempName.ToString();
+			return shortPath.ToString();
 		}
 		
 		public static void SetFileAttributes(string path, bool recurse, FileAttributes attributes)
