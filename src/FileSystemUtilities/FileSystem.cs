@@ -89,12 +89,12 @@ namespace Common.FileSystemUtilities
 			DeleteDirectory(tempName);
 		}
 
-		///
+		/// <summary>
 		/// Creates a relative path from one file or folder to another.
-		/// 
-		/// Contains the directory that defines the start of the relative path.
-		/// Contains the path that defines the endpoint of the relative path.
-		/// The relative path from the start directory to the end path.
+		/// </summary>
+		/// <param name="fromDirectory">Contains the directory that defines the start of the relative path.</param>
+		/// <param name="toPath">Contains the path that defines the endpoint of the relative path.</param>
+		/// <returns>The relative path from the start directory to the end path.</returns>
 		/// <exception cref="ArgumentNullException"></exception>
 		/// <exception cref="ArgumentException"></exception>
 		public static string MakePathRelative(string fromDirectory, string toPath)
